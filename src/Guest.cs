@@ -11,6 +11,13 @@ public class Guest : MonoBehaviour
     GameTables tables;
     bool isMoving = false;
 
+    void Start()
+    {
+        tables = GameObject.Find("Tables").GetComponent<GameTables>();
+        party = GameObject.FindObjectOfType<Party>();
+        party.ActionEvent += ActionHandler;
+    }
+
     public void ActionHandler(Assets.PlayerAction action)
     {
         int index = tables.guestTypes.IndexOf(type); // хэппи модификаторов относительно типов гостей

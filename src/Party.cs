@@ -135,12 +135,11 @@ public class Party : MonoBehaviour {
 			yield return new WaitForSeconds(decreaseInterval);
 		}
 	}
-	private void DecreaseHappieness(int decreaseValue)
+	public void DecreaseHappieness(int decreaseValue)
 	{
 		foreach (var t in table.guestTypes)
 		{
 			var type = t;
-			guestsHappieness[type] = Mathf.Clamp(guestsHappieness[type] - decreaseValue, 0, 100);
 			ChangeGuestsHappieness(type, -decreaseValue);
 		}
 	}

@@ -76,6 +76,6 @@ public class SpecialEvents : MonoBehaviour {
 
 	public void ChangeHappieness()
 	{
-		
+		party.DecreaseHappieness(party.decreaseValue);
 	}
 }

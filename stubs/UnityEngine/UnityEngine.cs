@@ -17,7 +17,7 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            var copy = ((GameObject)original).Copy(null);
+            var copy = (GameObject)Instantiate(original);
             copy.transform.position = position;
             return copy;
         }

@@ -31,9 +31,7 @@ public class ActionsUiManager : MonoBehaviour
             icon.sprite = tables.icons[tables.actions.IndexOf(action)];
             text.text = action.actionName;
 
-            // Copied to a local so each listener keeps its own action's name.
-            var actionName = action.actionName;
-            b.onClick.AddListener(() => party.UiAction(actionName));
+            b.onClick.AddListener(() => party.UiAction(action.actionName));
         }
     }
 }

@@ -86,24 +86,21 @@ public class Party : MonoBehaviour {
 	{
 		table = FindObjectOfType<GameTables>();
 		modificators = new Dictionary<string, int>();
-		foreach (var t in table.guestTypes)
+		foreach (var type in table.guestTypes)
 		{
-			var type = t;
 			modificators.Add(type, 1);
 		}
 
 		guestsHappieness = new Dictionary<string, int>();
-		foreach (var t in table.guestTypes)
+		foreach (var type in table.guestTypes)
 		{
-			var type = t;
 			guestsHappieness.Add(type, 0);
 		}
 
 
 		sliders = new Dictionary<string, Slider>();
-		foreach (var t in table.guestTypes)
+		foreach (var type in table.guestTypes)
 		{
-			string type = t;
 			var slider = GameObject.Find("Guests_" + type).GetComponentInChildren<Slider>();
 			sliders.Add(type, slider);
 		}
@@ -137,9 +134,8 @@ public class Party : MonoBehaviour {
 	}
 	public void DecreaseHappieness(int decreaseValue)
 	{
-		foreach (var t in table.guestTypes)
+		foreach (var type in table.guestTypes)
 		{
-			var type = t;
 			ChangeGuestsHappieness(type, -decreaseValue);
 		}
 	}

@@ -16,28 +16,28 @@ public class GuestsUiManager : MonoBehaviour
 
         var guests = GameObject.FindObjectsOfType<Guest>();
 
-        foreach(var guest in tables.guestTypes)
+        foreach(var type in tables.guestTypes)
         {
             GameObject guestUiObj = Instantiate(guestUi) as GameObject;
             guestUiObj.transform.parent = transform;
-            guestUiObj.transform.name = "Guests_" + guest;
+            guestUiObj.transform.name = "Guests_" + type;
 
             Image face = guestUiObj.GetComponentsInChildren<Image>().FirstOrDefault(x => x.name == "Face");
             // Faces are matched to guest types by list position.
-            face.sprite = tables.faces[tables.guestTypes.IndexOf(guest)];
+            face.sprite = tables.faces[tables.guestTypes.IndexOf(type)];
 
-            UnityEngine.UI.Slider happieness = guestUiObj.GetComponentsInChildren<UnityEngine.UI.Slider>().FirstOrDefault(x => x.name == "Slider");
+            UnityEngine.UI.Slider slider = guestUiObj.GetComponentsInChildren<UnityEngine.UI.Slider>().FirstOrDefault(x => x.name == "Slider");
             // Uses the first guest of each type. Throws if a type has no guest in the scene.
-            happieness.value = guests.First(x => x.type == guest).happieness;
+            slider.value = guests.First(x => x.type == type).happieness;
         }
 
         // The happiness dictionary is filled only after Initialize, seeded from each type's first
         // guest.
         party.Initialize();
 
-        foreach(var guest in tables.guestTypes)
+        foreach(var type in tables.guestTypes)
         {
-            party.guestsHappieness[guest] = guests.First(x => x.type == guest).happieness;
+            party.guestsHappieness[type] = guests.First(x => x.type == type).happieness;
         }
     }
 }
